@@ -1,0 +1,28 @@
+namespace Logger
+{
+	public static class Log
+	{
+		private static LogWriter __LogWriter;
+
+		static Log()
+		{
+		}
+
+		public static void WriteLine(string subSystem, LogSeverity severity, string format, params object[] args)
+		{
+			// Calls are silently dropped while no writer is set.
+			if (__LogWriter != null)
+			{
+				__LogWriter.WriteLine(subSystem, severity, format, args);
+			}
+		}
+
+		public static bool IsAvailable
+		{
+			get
+			{
+				return __LogWriter != null;
+			}
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace USBFlasher
+{
+    public partial class App : Application
+    {
+    }
+}
