@@ -66,7 +66,7 @@ namespace Logger
 			{
 				// Name is fixed at type load, so a process running past midnight keeps writing to
 				// the earlier day's file.
-				return __LogsFolder + "\\" + __CurrentLogFileName;
+				return Path.Combine(__LogsFolder, __CurrentLogFileName);
 			}
 		}
 

@@ -6,6 +6,7 @@ namespace Logger
 
 		static Log()
 		{
+			__LogWriter = new LogCatcherWriter();
 		}
 
 		public static void WriteLine(string subSystem, LogSeverity severity, string format, params object[] args)
@@ -22,6 +23,18 @@ namespace Logger
 			get
 			{
 				return __LogWriter != null;
+			}
+		}
+
+		public static LogWriter Writer
+		{
+			get
+			{
+				return __LogWriter;
+			}
+			set
+			{
+				__LogWriter = value;
 			}
 		}
 	}
