@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Collections.ObjectModel;
+using Common;
 using OSServices;
 using System.IO;
 using NetFSTools;

@@ -1,0 +1,9 @@
+namespace Common
+{
+    public enum ManageableThreadJobState
+    {
+        mtjNotStarted,
+        mtjRunning,
+        mtjFinished
+    }
+}
