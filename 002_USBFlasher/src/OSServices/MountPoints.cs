@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Runtime.InteropServices;
+using System.IO;
 using Microsoft.Win32.SafeHandles;
 
 namespace OSServices
@@ -17,7 +16,7 @@ namespace OSServices
         {
             byte[] disk = GetDeviceNumber(devicePath);
             if (disk == null)
-                throw new Win32Exception(Marshal.GetLastWin32Error());
+                throw new IOException("The device number of " + devicePath + " can't be read.");
 
             foreach (string root in Environment.GetLogicalDrives())
             {
