@@ -24,7 +24,15 @@ namespace USBFlasher
             __DiskInfo = di;
 
             __Source = new OSFileSpace(imageFile, OSFileOpenMode.omFileOpen);
-            __Target = new OSFileSpace(di.DevicePath, OSFileOpenMode.omDeviceWrite);
+            try
+            {
+                __Target = new OSFileSpace(di.DevicePath, OSFileOpenMode.omDeviceWrite);
+            }
+            catch
+            {
+                __Source.Dispose();
+                throw;
+            }
         }
 
         protected override void JobProc(object Context)
@@ -67,10 +75,12 @@ namespace USBFlasher
             {
                 MessageBox.Show(ex.Message, "Error writing image", MessageBoxButton.OK, MessageBoxImage.Error);
             }
-
-            // Reached after success or a caught error, but not after the early return on stop.
-            __Source.Dispose();
-            __Target.Dispose();
+            finally
+            {
+                // Reached after success, a caught error or the early return on stop.
+                __Source.Dispose();
+                __Target.Dispose();
+            }
         }
 
         public void Start()

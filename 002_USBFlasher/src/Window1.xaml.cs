@@ -86,17 +86,34 @@ namespace USBFlasher
                 return;
             }
 
+            int started = __Threads.Count;
+
             for (int j = 0; j < info.Count; j++)
             {
-                ImageThread thread = new ImageThread(info[j], file);
+                ImageThread thread;
+                try
+                {
+                    thread = new ImageThread(info[j], file);
+                }
+                catch (System.Exception ex)
+                {
+                    // A disk whose image or device cannot be opened is reported and skipped.
+                    MessageBox.Show(ex.Message, "Error writing image", MessageBoxButton.OK, MessageBoxImage.Error);
+                    continue;
+                }
 
-                // The dispatcher and finish handler are set after Start.
-                thread.Start();
+                // The dispatcher and finish handler are set before Start, so a job that ends at
+                // once is still reported.
                 thread.WPFSyncronizationDispatcher = Dispatcher;
                 thread.OnFinish += new ManagableThreadJob.OnFinishProc(thread_OnFinish);
+                thread.Start();
 
                 __Threads.Add(thread);
             }
+
+            // With no job started, no finish will come to enable the button again.
+            if (__Threads.Count == started)
+                return;
 
             // The button stays disabled and the closing prompt stays attached until
             // thread_OnFinish sees no other running job.
