@@ -45,8 +45,8 @@ namespace USBFlasher
                 // below. A 10 MiB image gives 160 blocks.
                 for (ulong b = 0; b < __Source.Size / __Block.Size; b++)
                 {
-                    __Source.ReadClusters((b * __Block.Size) / 512, (uint)(__Block.Size / 512), __Block);
-                    __Target.WriteClusters((b * __Block.Size) / 512, (uint)(__Block.Size / 512), __Block);
+                    __Source.ReadClusters((b * __Block.Size) / OSFileSpace.SECTOR_SIZE, __Block.Size / OSFileSpace.SECTOR_SIZE, __Block);
+                    __Target.WriteClusters((b * __Block.Size) / OSFileSpace.SECTOR_SIZE, __Block.Size / OSFileSpace.SECTOR_SIZE, __Block);
 
                     // Checked after each block is written, so a stop leaves at most the block just
                     // written and returns before the tail.
@@ -65,8 +65,8 @@ namespace USBFlasher
                 // of the image are not written.
                 if (__Source.Size % __Block.Size != 0)
                 {
-                    __Source.ReadClusters((((__Source.Size / __Block.Size) * __Block.Size) / 512), (uint)((__Source.Size % __Block.Size) / 512), __Block);
-                    __Target.WriteClusters((((__Source.Size / __Block.Size) * __Block.Size) / 512), (uint)((__Source.Size % __Block.Size) / 512), __Block);
+                    __Source.ReadClusters((((__Source.Size / __Block.Size) * __Block.Size) / OSFileSpace.SECTOR_SIZE), (uint)((__Source.Size % __Block.Size) / OSFileSpace.SECTOR_SIZE), __Block);
+                    __Target.WriteClusters((((__Source.Size / __Block.Size) * __Block.Size) / OSFileSpace.SECTOR_SIZE), (uint)((__Source.Size % __Block.Size) / OSFileSpace.SECTOR_SIZE), __Block);
                 }
 
                 __DiskInfo.Percents = 100;

@@ -13,7 +13,7 @@ namespace NetFSTools
     /// </summary>
     public class OSFileSpace : IDisposable
     {
-        private const uint SECTOR_SIZE = 512;
+        public const uint SECTOR_SIZE = 512;
 
         private SafeFileHandle __Handle;
         private ulong __Size;
