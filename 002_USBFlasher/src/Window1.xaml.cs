@@ -178,9 +178,9 @@ namespace USBFlasher
         /// Stops at the first drive whose partitions cannot be locked and dismounted; drives
         /// handled earlier stay dismounted.
         /// </summary>
-        private bool DismountAllVolumes(ObservableCollection<DiskInformation> __Disks)
+        private bool DismountAllVolumes(ObservableCollection<DiskInformation> disks)
         {
-            foreach (DiskInformation di in __Disks)
+            foreach (DiskInformation di in disks)
             {
                 if (!WinHelpers.LockAndDismountVolume(di.Partitions))
                         return false;
