@@ -10,7 +10,7 @@ namespace Logger.Example
 		{
 			if (args.Length == 0)
 			{
-				Console.WriteLine("usage: dotnet run --project 001_Logger/example -- WORD [WORD...]");
+				Console.WriteLine("usage: dotnet run --project Logger/example -- WORD [WORD...]");
 				return;
 			}
 
